@@ -1,0 +1,39 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Devart.DbForge.Wcf;
+
+namespace Devart.DbForge.Oracle
+{
+    /// <summary>
+    /// The fixed Guid keeps the COM identity of this class stable for COM clients.
+    /// </summary>
+    [Guid("6DD058F0-77F4-41F4-B32A-8C14E3E80EDA")]
+    [ComVisible(true)]
+    public class OracleDbForgeService : DbForgeService
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public OracleDbForgeService()
+            : base()
+        {
+        }
+
+        /// <summary>
+        /// Named pipe address of the local service; clients must use exactly this address to reach
+        /// the running tool.
+        /// </summary>
+        public const String Url = "net.pipe://localhost/DbForgeOracleService";
+
+        protected override String ServiceUrl
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return Url; }
+        }
+
+        protected override String ApplicationExeName
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return "dbforgeoracle.exe"; }
+        }
+    }
+}
