@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Devart.DbForge.Wcf;
 
@@ -12,7 +11,6 @@ namespace Devart.DbForge.Oracle
     [ComVisible(true)]
     public class OracleDbForgeService : DbForgeService
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OracleDbForgeService()
             : base()
         {
@@ -26,13 +24,11 @@ namespace Devart.DbForge.Oracle
 
         protected override String ServiceUrl
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Url; }
         }
 
         protected override String ApplicationExeName
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return "dbforgeoracle.exe"; }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Threading;
@@ -18,19 +17,16 @@ namespace Devart.DbForge.Wcf
 
         protected abstract String ApplicationExeName { get; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OpenObject(String connectionString, String[] objectTypes, String fullName)
         {
             Call(service => service.OpenObject(connectionString, objectTypes, fullName));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CompileObject(String connectionString, String[] objectTypes, String fullName, bool debug)
         {
             Call(service => service.CompileObject(connectionString, objectTypes, fullName, debug));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CommandParameter[] DebugObject(String connectionString, String[] objectTypes, String fullName, CommandParameter[] parameters)
         {
             CommandParameter[] result = null;
@@ -38,7 +34,6 @@ namespace Devart.DbForge.Wcf
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void Call(Action<IDbForgeWcfService> call)
         {
             ChannelFactory<IDbForgeWcfService> factory = new ChannelFactory<IDbForgeWcfService>(new NetNamedPipeBinding(), ServiceUrl);

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using Devart.Shell;
 
@@ -20,23 +19,19 @@ namespace Devart.DbForge.Wcf
 
         protected ServiceContainer Container
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return ServiceManager.GetContainer(ProviderId); }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OpenObject(String connectionString, String[] objectTypes, String fullName)
         {
             OpenDbObjectEditor(new DataConnectionSupport(ProviderId, connectionString), objectTypes, fullName);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CompileObject(String connectionString, String[] objectTypes, String fullName, bool debug)
         {
             Compile(DescribeObject(new DataConnectionSupport(ProviderId, connectionString), objectTypes, fullName), debug);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CommandParameter[] DebugObject(String connectionString, String[] objectTypes, String fullName, CommandParameter[] parameters)
         {
             IDbObject dbObject = DescribeObject(new DataConnectionSupport(ProviderId, connectionString), objectTypes, fullName);
@@ -50,19 +45,16 @@ namespace Devart.DbForge.Wcf
 
         protected abstract void Compile(IDbObject dbObject, bool debug);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual int GetParameterType(IDbDataParameter parameter)
         {
             return (int)parameter.DbType;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual void OpenDbObjectEditor(IDataConnectionSupport connection, String[] objectTypes, String fullName)
         {
             DocumentUtils.EditObject(EditorFactoryId, DescribeObject(connection, objectTypes, fullName), false);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static IDbObject DescribeObject(IDataConnectionSupport connection, String[] objectTypes, String fullName)
         {
             IDbObject dbObject = ((DataConnectionSupport)connection).DescribeDatabaseObject(fullName, true, objectTypes);

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using Devart.DbForge;
 using Devart.DbForge.DbObjects;
 using Devart.DbForge.DbObjects.Oracle;
@@ -22,7 +21,6 @@ namespace Devart.DbForge.DbObjects.Oracle
         /// </summary>
         /// <param name="procedure">procedure or function</param>
         /// <param name="body">True to open the body, false to open the package</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool OpenPackageEditor(OracleProcedure procedure, bool body)
         {
             IDbObject obj = procedure.Package;
@@ -45,7 +43,6 @@ namespace Devart.DbForge.DbObjects.Oracle
             return SelectProcedure(document, procedure);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
         public static bool OpenPackageEditor(NavigationPath path, IDbObjectDocument document)
         {
@@ -70,7 +67,6 @@ namespace Devart.DbForge.DbObjects.Oracle
             return SelectRoutine(document, objname, 1, (String)path.PathValue);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool SelectProcedure(IDocument document, OracleProcedure procedure)
         {
             int overload;
@@ -83,7 +79,6 @@ namespace Devart.DbForge.DbObjects.Oracle
             return SelectRoutine(document, procedure.Name, overload, procedure.TypeName);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
         private static bool SelectRoutine(IDocument document, String name, int overload, String typeName)
         {

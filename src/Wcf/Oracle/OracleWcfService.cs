@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Runtime.CompilerServices;
 using Devart.Data.Oracle;
 using Devart.DbForge.DbObjects.Oracle;
 using Devart.DbForge.Oracle;
@@ -14,7 +13,6 @@ namespace Devart.DbForge.Wcf.Oracle
     /// </summary>
     public class OracleWcfService : DbForgeWcfService
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public OracleWcfService()
             : base()
         {
@@ -28,7 +26,6 @@ namespace Devart.DbForge.Wcf.Oracle
 
         public static OracleWcfService Instance
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (instance == null)
@@ -41,25 +38,21 @@ namespace Devart.DbForge.Wcf.Oracle
 
         protected override Guid DebuggerId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Constants.OracleDebugger; }
         }
 
         protected override Guid ProviderId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Constants.OracleProviderId; }
         }
 
         protected override Guid EditorFactoryId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get {
                 return Constants.DocumentFactoryIdOracle;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override IDataParameter CreateCommandParameter(string name, int type, ParameterDirection dir, object val)
         {
             var parameter = new OracleParameter();
@@ -72,7 +65,6 @@ namespace Devart.DbForge.Wcf.Oracle
             return parameter;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override int GetParameterType(IDbDataParameter parameter)
         {
             if (parameter is OracleParameter)
@@ -87,7 +79,6 @@ namespace Devart.DbForge.Wcf.Oracle
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Compile(IDbObject dbObject, bool debug)
         {
             OracleProcedure procedure = dbObject as OracleProcedure;
@@ -114,7 +105,6 @@ namespace Devart.DbForge.Wcf.Oracle
             DoCompile(compiledDbObject, debug, true);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OpenDbObjectEditor(IDataConnectionSupport connection, string[] objectTypes, string fullName)
         {
             // Only procedures and functions are looked for inside a package; every other type goes
@@ -137,7 +127,6 @@ namespace Devart.DbForge.Wcf.Oracle
             base.OpenDbObjectEditor(connection, objectTypes, fullName);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static CompilerSettings CreateCompilerSettings(bool debug, bool showResult)
         {
             // Script validation is always off and identifiers are always quoted; debug adds logged
@@ -156,7 +145,6 @@ namespace Devart.DbForge.Wcf.Oracle
             return settings;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void DoCompile(IDbObject obj, bool debug, bool showResult)
         {
             List<IDbObject> objects = new List<IDbObject>() { obj };
@@ -165,7 +153,6 @@ namespace Devart.DbForge.Wcf.Oracle
             compiler.Compile(objects, settings);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool FindString(string[] strs, string str)
         {
             for (int i = 0; i < strs.Length; ++i)
