@@ -12,7 +12,6 @@ namespace Devart.DbForge.Oracle
     public class OracleDbForgeService : DbForgeService
     {
         public OracleDbForgeService()
-            : base()
         {
         }
 

@@ -14,7 +14,6 @@ namespace Devart.DbForge.Wcf.Oracle
     public class OracleWcfService : DbForgeWcfService
     {
         public OracleWcfService()
-            : base()
         {
         }
 
@@ -84,7 +83,7 @@ namespace Devart.DbForge.Wcf.Oracle
             OracleProcedure procedure = dbObject as OracleProcedure;
             if (procedure == null)
             {
-                throw new MessageException(String.Format(Devart.DbForge.DbErrorsRes.ObjectNotExists, dbObject.FullName));
+                throw new MessageException(String.Format(DbErrorsRes.ObjectNotExists, dbObject.FullName));
             }
 
             // A routine inside a package cannot be compiled alone, so the whole package is
@@ -117,7 +116,7 @@ namespace Devart.DbForge.Wcf.Oracle
                 {
                     // The package specification is opened, not the body; on false the base editor
                     // opens the object.
-                    if (Devart.DbForge.DbObjects.Oracle.PackageEditorUtils.OpenPackageEditor(proc, false))
+                    if (PackageEditorUtils.OpenPackageEditor(proc, false))
                     {
                         return;
                     }
