@@ -37,7 +37,6 @@ public static class Program
     {
         IDbForgeWcfService service = OracleWcfService.Instance;
         String[] types = args[2].Split(',');
-        OraclePackage package = new DataConnectionSupport(Constants.OracleProviderId, args[1]).DescribeDatabaseObject(args[2], true, new String[] { "Package" }) as OraclePackage;
         if (args[0] == "open")
         {
             service.OpenObject(args[1], types, args[3]);
@@ -56,15 +55,21 @@ public static class Program
         }
         else if (args[0] == "body")
         {
-            PackageEditorUtils.OpenPackageEditor(package.ProcAndFunc.Find(routine => routine.Name == args[3].ToUpperInvariant() && routine.Overload == args.ElementAtOrDefault(4)), true);
+            PackageEditorUtils.OpenPackageEditor(DescribePackage(args).ProcAndFunc.Find(routine => routine.Name == args[3].ToUpperInvariant() && routine.Overload == args.ElementAtOrDefault(4)), true);
         }
         else if (args[0] == "goto")
         {
+            OraclePackage package = DescribePackage(args);
             if (args.ElementAtOrDefault(5) == "body")
             {
                 package.Describe(false, null);
             }
             PackageEditorUtils.OpenPackageEditor(new NavigationPath(args[3], new NavigationPath(args[4], null)), (IDbObjectDocument)DocumentUtils.EditObject(null, package.Body ?? (IDbObject)package, false));
         }
+    }
+
+    private static OraclePackage DescribePackage(String[] args)
+    {
+        return (OraclePackage)new DataConnectionSupport(Constants.OracleProviderId, args[1]).DescribeDatabaseObject(args[2], true, new String[] { "Package" });
     }
 }
